@@ -195,6 +195,45 @@ namespace TORLAFEN
         }
     }
 
+    internal class EnumerableSorter<TElement, TKey> : EnumerableSorter<TElement>
+    {
+        private readonly Func<TElement, TKey> _keySelector;
+        private readonly IComparer<TKey> _comparer;
+        private readonly bool _descending;
+        private readonly EnumerableSorter<TElement> _next;
+        private TKey[] _keys;
+
+        internal EnumerableSorter( Func<TElement, TKey> keySelector, IComparer<TKey> comparer, bool descending,
+                                   EnumerableSorter<TElement> next )
+        {
+            _keySelector = keySelector;
+            _comparer = comparer;
+            _descending = descending;
+            _next = next;
+        }
+
+        internal override void ComputeKeys( TElement[] elements, int count )
+        {
+            // Each key is worked out once; the next sorter computes its own keys.
+            _keys = new TKey[ count ];
+            for( var i = 0; i < count; i++ )
+                _keys[ i ] = _keySelector( elements[ i ] );
+
+            if( _next != null )
+                _next.ComputeKeys( elements, count );
+        }
+
+        internal override int CompareKeys( int index1, int index2 )
+        {
+            var c = _comparer.Compare( _keys[ index1 ], _keys[ index2 ] );
+            // On a tie the next key decides; with no next key the source order stays.
+            if( c == 0 )
+                return _next == null ? index1 - index2 : _next.CompareKeys( index1, index2 );
+
+            return _descending ? ( c > 0 ? -1 : 1 ) : c;
+        }
+    }
+
     internal struct Buffer<TElement>
     {
         internal int Count;

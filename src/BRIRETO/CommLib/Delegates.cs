@@ -1,0 +1,7 @@
+
+namespace BRIRETO.CommLib
+{
+    public delegate void Net4Action();
+
+    public delegate TResult MyFunc<TResult>();
+}

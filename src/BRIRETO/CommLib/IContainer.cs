@@ -1,0 +1,9 @@
+
+namespace BRIRETO.CommLib
+{
+    public interface IContainer
+    {
+        T Get<T>();
+        void Register<T>(T obj);
+    }
+}

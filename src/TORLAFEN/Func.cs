@@ -1,0 +1,7 @@
+
+namespace TORLAFEN
+{
+    public delegate TResult Func<TResult>();
+
+    public delegate TResult Func<T, TResult>( T arg );
+}
