@@ -67,19 +67,23 @@ namespace BackEnd.Tests
         public void RangeMapJoinsNeighboursAndSplitsAroundANewValue()
         {
             var map = new RangeMap<string>();
-            map[ 3 ] = "a";
-            map[ 4 ] = "a";
-            map[ 5 ] = "a";
-            Assert.Equal( "3-5, a", map.ToString() );
+            for( var key = 3; key <= 7; key++ )
+                map[ key ] = "a";
+            Assert.Equal( "3-7, a", map.ToString() );
 
-            map[ 4 ] = "b";
-            Assert.Equal( "3-3, a\n4-4, b\n5-5, a", map.ToString() );
-            Assert.Equal( "b", map[ 4 ] );
+            map[ 5 ] = "b";
+            Assert.Equal( "3-4, a\n5-5, b\n6-7, a", map.ToString() );
+            Assert.Equal( "b", map[ 5 ] );
+
+            map[ 3 ] = "c";
+            map[ 7 ] = "c";
+            map[ 5 ] = "d";
+            Assert.Equal( "3-3, c\n4-4, a\n5-5, d\n6-6, a\n7-7, c", map.ToString() );
 
             string value;
-            Assert.True( map.TryGet( 5, out value ) );
+            Assert.True( map.TryGet( 6, out value ) );
             Assert.Equal( "a", value );
-            Assert.False( map.TryGet( 6, out value ) );
+            Assert.False( map.TryGet( 8, out value ) );
             Assert.Throws<System.IndexOutOfRangeException>( () => map[ 2 ] );
         }
 
