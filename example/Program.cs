@@ -10,10 +10,9 @@ namespace Example
     {
         private static int Main( string[] args )
         {
-            var check = args.Length > 0 ? CheckResult.Success : CheckResult.Fail( "Give the words to count as arguments." );
-            if( !check.IsOK )
+            if( args.Length == 0 )
             {
-                System.Console.Error.WriteLine( check.DeclineMessage );
+                System.Console.Error.WriteLine( CheckResult.Fail( "Give the words to count as arguments." ).DeclineMessage );
                 return 1;
             }
 
