@@ -185,6 +185,44 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void SchedulerTakesAnAddWhileItsTasksRun()
+        {
+            var second = new ManualResetEvent( false );
+            var scheduler = StartDuringASlowTask( 0.6, second );
+            try
+            {
+                scheduler.Add( new ScheduledTask( "midnight", System.TimeSpan.Zero, () => true ) );
+                Assert.True( second.WaitOne( 3000 ) );
+            }
+            finally
+            {
+                scheduler.Stop();
+            }
+        }
+
+        [Fact]
+        public void SchedulerStoppedWhileItsTasksRunStaysStopped()
+        {
+            var late = new ManualResetEvent( false );
+            StartDuringASlowTask( 2, late ).Stop();
+            Assert.False( late.WaitOne( 3000 ) );
+        }
+
+        // Returns while a task due in 0.5 s still runs; a second task, due after the given delay, sets ran.
+        private static Scheduler StartDuringASlowTask( double seconds, ManualResetEvent ran )
+        {
+            var started = new ManualResetEvent( false );
+            var scheduler = new Scheduler();
+            scheduler.Add( new ScheduledTask( "slow", System.DateTime.Now.TimeOfDay.Add( System.TimeSpan.FromSeconds( 0.5 ) ),
+                                              () => { started.Set(); Thread.Sleep( 500 ); return true; } ) );
+            scheduler.Add( new ScheduledTask( "other", System.DateTime.Now.TimeOfDay.Add( System.TimeSpan.FromSeconds( seconds ) ),
+                                              () => { ran.Set(); return true; } ) );
+            scheduler.Start();
+            Assert.True( started.WaitOne( 30000 ) );
+            return scheduler;
+        }
+
+        [Fact]
         public void DeclinedTaskStaysDue()
         {
             var task = new ScheduledTask( "declines", System.TimeSpan.Zero, () => false ) { Last = System.DateTime.Now.AddDays( -1 ) };

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using BRIRETO.CommLib;
 
@@ -13,6 +14,7 @@ namespace TORLAFEN
         private bool _running;
         private Timer _timer;
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Start()
         {
             _running = true;
@@ -40,6 +42,7 @@ namespace TORLAFEN
                                Math.Min( (long)timeUntilNextExecution.TotalMilliseconds, uint.MaxValue - 1 ), 0 );
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Stop()
         {
             _running = false;
@@ -50,6 +53,7 @@ namespace TORLAFEN
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Add(ScheduledTask task)
         {
             // A task whose Next is too far away for the timer is dropped without notice.
@@ -61,20 +65,27 @@ namespace TORLAFEN
                 ResetTimer();
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Clear()
         {
             Stop();
             _list.Clear();
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void ResetTimer()
         {
             Stop();
             Start();
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void TimerCallback( object state )
         {
+            // A Stop that came while this callback waited for the lock stands.
+            if( !_running )
+                return;
+
             Run();
             // The timer is rebuilt from a re-sorted list, since Next of a task that ran has moved
             // on.
