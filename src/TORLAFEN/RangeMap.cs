@@ -45,9 +45,9 @@ namespace TORLAFEN
                     }
                     else
                     {
-                        // Splitting the middle, e.g. range 3-9 with key 5 gives 3-4, then 5 on its
-                        // own at index+2 and 6-9 at index+1, so the key's own range lands between
-                        // them.
+                        // Splitting the middle, e.g. range 3-9 with key 5: it shrinks to 3-4 and
+                        // 6-9 goes in after it at index+1; the key's own range 5 is then inserted
+                        // at that same index, so it lands between them.
                         int end = range.EndRange;
                         range.EndRange = key - 1;
                         tr = new Range
